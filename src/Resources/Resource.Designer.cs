@@ -31,6 +31,15 @@ namespace CALSAVIK {
 		public partial class Id
 		{
 
+			// aapt resource value: 0x7f080069
+			public const int downloadButton = 2131230825;
+
+			// aapt resource value: 0x7f080074
+			public const int exitButton = 2131230836;
+
+			// aapt resource value: 0x7f080088
+			public const int password = 2131230856;
+
 			// aapt resource value: 0x7f08008d
 			public const int problem = 2131230861;
 
@@ -58,6 +67,9 @@ namespace CALSAVIK {
 			// aapt resource value: 0x7f0800b2
 			public const int searchTitle = 2131230898;
 
+			// aapt resource value: 0x7f0800c6
+			public const int userName = 2131230918;
+
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -69,6 +81,9 @@ namespace CALSAVIK {
 		}
 		
 		public partial class Layout {
+			
+			// aapt resource value: 0x7f040031
+			public const int main_layout = 2130968625;
 			
 			// aapt resource value: 0x7f030039
 			public const int searchLayout = 2130968633;
