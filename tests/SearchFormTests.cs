@@ -15,8 +15,8 @@ namespace CALSAVIK.Tests
     public class SearchFormTests
     {
         const string MemberList = "<members>"
-            + "<member><fullName>John Smith</fullName><mobile>0412 345 678</mobile><emergencyContact>Mary Smith 0412 000 111|||Peter Smith 0413 222 333</emergencyContact></member>"
-            + "<member><fullName>Carla Jones</fullName><mobile>0421 987 654</mobile><emergencyContact>Dan Jones 0421 123 456</emergencyContact></member>"
+            + "<member><fullName>John Smith</fullName><mobile>0412</mobile><emergencyContact>Mary 0413|||Peter 0414</emergencyContact></member>"
+            + "<member><fullName>Carla Jones</fullName><mobile>0421</mobile><emergencyContact>Dan 0422</emergencyContact></member>"
             + "<member><fullName>Lee SMITHSON</fullName><mobile>Unavailable</mobile><emergencyContact></emergencyContact></member>"
             + "</members>";
 
@@ -56,8 +56,8 @@ namespace CALSAVIK.Tests
             SearchForm form = Open();
             Search(form, "sMi");
             Assert.Equal(new[] { "John Smith", "Lee SMITHSON" }, Rows(form, Resource.Id.sName));
-            Assert.Equal(new[] { "0412 345 678", "Unavailable" }, Rows(form, Resource.Id.sMobile));
-            Assert.Equal("Mary Smith 0412 000 111\nPeter Smith 0413 222 333", Rows(form, Resource.Id.sEmergency)[0]);
+            Assert.Equal(new[] { "0412", "Unavailable" }, Rows(form, Resource.Id.sMobile));
+            Assert.Equal("Mary 0413\nPeter 0414", Rows(form, Resource.Id.sEmergency)[0]);
         }
 
         [Theory]
@@ -96,8 +96,8 @@ namespace CALSAVIK.Tests
             Assert.Null(Phone.Dialer);
 
             Phone.Tap(number);
-            Assert.Equal("0412 345 678", await Clipboard.GetTextAsync());
-            Assert.Equal("tel:0412 345 678", Phone.Dialer);
+            Assert.Equal("0412", await Clipboard.GetTextAsync());
+            Assert.Equal("tel:0412", Phone.Dialer);
         }
 
         [Fact]

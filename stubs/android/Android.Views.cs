@@ -17,8 +17,7 @@ namespace Android.Views
 {
     public enum KeyEventActions
     {
-        Down = 0,
-        Up = 1
+        Down
     }
 
     public enum Keycode
@@ -246,11 +245,10 @@ namespace Android.Graphics
 {
     public readonly record struct Color(int Argb)
     {
-        // #RRGGBB or #AARRGGBB
+        // #RRGGBB
         public static Color ParseColor(string colorString)
         {
-            uint argb = Convert.ToUInt32(colorString.Substring(1), 16);
-            return new Color(unchecked((int)(colorString.Length == 7 ? argb | 0xFF000000 : argb)));
+            return new Color(unchecked((int)(0xFF000000 | Convert.ToUInt32(colorString.Substring(1), 16))));
         }
     }
 }
