@@ -104,4 +104,41 @@ namespace CALSAVIK.Tests
             Assert.StartsWith("Problem getting member data.\nDiagnostic: ", LogIn("member", "Secret123").Text);
         }
     }
+
+    // Shutting down ends the process, so it is tried through the example, the phone's part, as a child process.
+    public class ShutDownTests : IClassFixture<MembersServer>
+    {
+        readonly MembersServer server;
+
+        public ShutDownTests(MembersServer server)
+        {
+            this.server = server;
+        }
+
+        // Types the commands, leaving standard input open: only the app can end the process.
+        Process Run(string commands)
+        {
+            ProcessStartInfo start = new ProcessStartInfo("dotnet", $"run --no-build --project {MembersServer.Root}/example") { RedirectStandardInput = true, RedirectStandardOutput = true };
+            start.Environment["http_proxy"] = server.Url;
+            Process example = Process.Start(start);
+            example.StandardInput.Write(commands);
+            example.StandardInput.Flush();
+            Assert.True(example.WaitForExit(60000));
+            Assert.Equal(137, example.ExitCode);
+            return example;
+        }
+
+        [Fact]
+        public void ExitOnTheLoginScreenEndsTheApp()
+        {
+            Run("click exitButton\n");
+        }
+
+        [Fact]
+        public void TheSecondExitOnTheSearchScreenEndsTheApp()
+        {
+            Process example = Run("type userName member\ntype password Secret123\nenter\nclick search\nclick search\n");
+            Assert.Contains("problem: Press Exit or Back again to shut down.", example.StandardOutput.ReadToEnd());
+        }
+    }
 }
