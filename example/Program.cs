@@ -69,8 +69,13 @@ namespace CALSAVIK.Example
 
         static void PrintScreen()
         {
-            Console.WriteLine(Phone.Dialer != null ? "== Dialer ==\n" + Phone.Dialer : "== " + (Phone.Top?.GetType().GetCustomAttribute<ActivityAttribute>().Label ?? "no screen") + " ==");
-            foreach ((View view, int depth) in Phone.Dialer != null ? [] : Views(Phone.Top?.ContentView, 0).Where(found => found.View.Id != 0))
+            if (Phone.Dialer != null)
+            {
+                Console.WriteLine("== Dialer ==\n" + Phone.Dialer);
+                return;
+            }
+            Console.WriteLine("== " + (Phone.Top?.GetType().GetCustomAttribute<ActivityAttribute>().Label ?? "no screen") + " ==");
+            foreach ((View view, int depth) in Views(Phone.Top?.ContentView, 0).Where(found => found.View.Id != 0))
             {
                 TextView textView = view as TextView;
                 string indent = new string(' ', 2 * depth);

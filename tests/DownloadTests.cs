@@ -16,8 +16,10 @@ namespace CALSAVIK.Tests
     public sealed class MembersServer : IDisposable
     {
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../.."));
-        public readonly string Url = "http://127.0.0.1:" + FreePort();
+        readonly int port = FreePort();
         readonly Process process;
+
+        public string Url => "http://127.0.0.1:" + port;
 
         public MembersServer()
         {
@@ -26,7 +28,10 @@ namespace CALSAVIK.Tests
             {
                 try
                 {
-                    new TcpClient().Connect(new Uri(Url).Host, new Uri(Url).Port);
+                    using (TcpClient client = new TcpClient())
+                    {
+                        client.Connect(IPAddress.Loopback, port);
+                    }
                     return;
                 }
                 catch (SocketException) when (tries < 300)

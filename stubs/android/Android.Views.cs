@@ -210,15 +210,11 @@ namespace Android.Widget
 
     public class ListView : ViewGroup
     {
-        BaseAdapter adapter;
-
         // Lays out one row a position.
         public BaseAdapter Adapter
         {
-            get { return adapter; }
             set
             {
-                adapter = value;
                 RemoveAllViews();
                 for (int position = 0; position < value.Count; position++)
                 {
