@@ -56,6 +56,22 @@ namespace CALSAVIK.Tests
         }
     }
 
+    // The proxy setting, keeping the last address that the app asked it for.
+    class SeenProxy : WebProxy, IWebProxy
+    {
+        public Uri Seen;
+
+        public SeenProxy(string url) : base(url)
+        {
+        }
+
+        Uri IWebProxy.GetProxy(Uri destination)
+        {
+            Seen = destination;
+            return GetProxy(destination);
+        }
+    }
+
     // MainActivity as the stand-in launches it, downloading through the proxy setting.
     public class DownloadTests : IClassFixture<MembersServer>
     {
@@ -63,7 +79,7 @@ namespace CALSAVIK.Tests
 
         public DownloadTests(MembersServer server)
         {
-            WebRequest.DefaultWebProxy = new WebProxy(server.Url);
+            WebRequest.DefaultWebProxy = new SeenProxy(server.Url);
             Phone.Task.Clear();
             Phone.Start(new Intent(null, typeof(MainActivity)));
             login = (MainActivity)Phone.Top;
@@ -91,6 +107,7 @@ namespace CALSAVIK.Tests
             form.FindViewById<EditText>(Resource.Id.searchBox).Text = "smithson";
             Phone.Key(Keycode.Enter);
             Assert.Equal("Lee & Sam Smithson", form.FindViewById<TextView>(Resource.Id.sName).Text);
+            Assert.DoesNotContain("Secret123", ((SeenProxy)WebRequest.DefaultWebProxy).Seen.ToString());
         }
 
         [Theory]

@@ -109,7 +109,9 @@ namespace CALSAVIK
         {
             WebRequest webRequest;
             try {
-                webRequest = WebRequest.Create(string.Format(@"http://members.example/list-emergency-contacts.php?pwd={0}&user={1}", HttpUtility.UrlEncode(password.Text), HttpUtility.UrlEncode(userName.Text))); 
+                webRequest = WebRequest.Create(@"http://members.example/list-emergency-contacts.php");
+                webRequest.Method = "POST";
+                webRequest.ContentType = "application/x-www-form-urlencoded";
             } catch (Exception e) {
                 problemMessage = "Problem making internet request.\nDiagnostic: " + e.Message;
                 return null;
@@ -117,6 +119,9 @@ namespace CALSAVIK
             webRequest.CachePolicy = new RequestCachePolicy(RequestCacheLevel.BypassCache);
             string responseText;
             try {
+                using (StreamWriter form = new StreamWriter(webRequest.GetRequestStream())) {
+                    form.Write(string.Format("pwd={0}&user={1}", HttpUtility.UrlEncode(password.Text), HttpUtility.UrlEncode(userName.Text)));
+                }
                 WebResponse webResponse = webRequest.GetResponse();
                 Stream dataStream = webResponse.GetResponseStream();
                 StreamReader reader = new StreamReader(dataStream);

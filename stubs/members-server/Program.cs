@@ -6,8 +6,10 @@ using System.Xml.Linq;
 WebApplication app = WebApplication.Create(args);
 XElement club = XElement.Load(Path.Combine(AppContext.BaseDirectory, "members.xml"));
 
-app.MapGet("/list-emergency-contacts.php", (string? user, string? pwd) =>
+app.MapPost("/list-emergency-contacts.php", async (HttpRequest request) =>
 {
+    IFormCollection form = await request.ReadFormAsync();
+    string? user = form["user"], pwd = form["pwd"];
     XElement answer = new XElement("members");
     if (club.Elements("account").Any(account => (string?)account.Attribute("user") == user && (string?)account.Attribute("pwd") == pwd))
     {
