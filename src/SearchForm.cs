@@ -98,7 +98,7 @@ namespace CALSAVIK
             {
                 problem.Text = "";
                 InputMethodManager inputManager = (InputMethodManager)GetSystemService(Context.InputMethodService);
-                inputManager.HideSoftInputFromWindow(textBox.WindowToken, 0);
+                inputManager.HideSoftInputFromWindow(textBox.WindowToken, HideSoftInputFlags.None);
 
                 isShuttingDown = false;
 
@@ -202,7 +202,7 @@ namespace CALSAVIK
                 if (e.Event.Action == KeyEventActions.Down && e.KeyCode == Keycode.Enter)
                 {
                     InputMethodManager inputManager = (InputMethodManager)GetSystemService(Context.InputMethodService);
-                    inputManager.HideSoftInputFromWindow(textBox.WindowToken, 0);
+                    inputManager.HideSoftInputFromWindow(textBox.WindowToken, HideSoftInputFlags.None);
                     searchButton.PerformClick();
                     e.Handled = true;
                 }
