@@ -37,7 +37,7 @@ namespace CALSAVIK
                 inputMethodManager.HideSoftInputFromWindow(userName.WindowToken, Android.Views.InputMethods.HideSoftInputFlags.None);
                 problem.Text = "Working on it";
                 downloadButton.Enabled = false;
-                var connectivityManager = (Android.Net.ConnectivityManager)this.GetSystemService("connectivity");
+                var connectivityManager = (Android.Net.ConnectivityManager)this.GetSystemService(Context.ConnectivityService);
                 Android.Net.NetworkInfo networkInfo = connectivityManager.ActiveNetworkInfo;
                 if (networkInfo == null || !networkInfo.IsConnected)
                 {

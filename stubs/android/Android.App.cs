@@ -98,6 +98,7 @@ namespace Android.Content
     {
         public const string KeyguardService = "keyguard";
         public const string InputMethodService = "input_method";
+        public const string ConnectivityService = "connectivity";
 
         public void StartActivity(Intent intent)
         {
@@ -112,7 +113,7 @@ namespace Android.Content
                     return new Android.App.KeyguardManager();
                 case InputMethodService:
                     return new InputMethodManager();
-                case "connectivity":
+                case ConnectivityService:
                     return new Android.Net.ConnectivityManager();
             }
             return null;
