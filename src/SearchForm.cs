@@ -61,15 +61,15 @@ namespace CALSAVIK
 
             List<Contact> contactList = new List<Contact>();
 
-            foreach (var item in itemsDoc.DocumentElement.ChildNodes)
+            foreach (XmlNode item in itemsDoc.DocumentElement.ChildNodes)
             {
                 // Prepare the data line
                 //
                 Contact contact = new Contact()
                 {
-                    Name = ((XmlNode)item).SelectSingleNode("fullName").InnerText,
-                    MobileNumber = ((XmlNode)item).SelectSingleNode("mobile").InnerText,
-                    EmergencyContact = ((XmlNode)item).SelectSingleNode("emergencyContact").InnerText.Replace("|||", "\n").Replace("\n\n", "\n")
+                    Name = item.SelectSingleNode("fullName").InnerText,
+                    MobileNumber = item.SelectSingleNode("mobile").InnerText,
+                    EmergencyContact = item.SelectSingleNode("emergencyContact").InnerText.Replace("|||", "\n").Replace("\n\n", "\n")
                 };
 
 
